@@ -341,6 +341,21 @@ namespace milavan.BIMDesign.Core
         }
 
         /// <summary>
+        /// 复制图元: an unpersisted copy of the element, with its geometry and symbology, for the model
+        /// </summary>
+        /// <param name="el"></param>
+        /// <param name="model"></param>
+        /// <returns></returns>
+        public static Element Clone(Element el, DgnModel model)
+        {
+            if (el == null)
+            {
+                return null;
+            }
+            return el.Clone(model);
+        }
+
+        /// <summary>
         /// 移动图元位置
         /// </summary>
         /// <param name="el"></param>

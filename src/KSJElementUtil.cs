@@ -195,14 +195,14 @@ namespace milavan.BIMDesign.Core
                     var count1 = indexs[i + 1] - startIndex + 1;
                     var points = pts.GetRange(indexs[i], count1);
 
-                     var p1 = MSUtil.Clone(profile, GeneralUtil.ActiveModel);
+                     var p1 = ElementUtil.Clone(profile, GeneralUtil.ActiveModel);
                     DMatrix3d matrix3D = new DMatrix3d();
                     // The profile is oriented with its normal along the first edge of the segment
                     // and centred on that segment's start point.
                     DMatrix3d.TryOneVector(new DVector3d(pts[startIndex], pts[startIndex + 1]), 2, true, ref matrix3D);
                     var tran = Bentley.GeometryNET.DTransform3d.FromMatrixAndFixedPoint(matrix3D, pts[startIndex]);
                     tran.Translation = pts[startIndex];
-                    MSUtil.Translation(p1, tran);
+                    ElementUtil.Translation(p1, tran);
 
                     var line = KSJ.SDK.MstnNet.KSJApplication.CreateLineElement1(points);
                     var d =  KSJ.SDK.MstnNet.KSJApplication.SweepProfileAlongPath3(
