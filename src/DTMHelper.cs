@@ -55,8 +55,7 @@ namespace milavan.BIMDesign.Core
             // default curve stroking.
             LinearPointCollection linePoints = KSJCifUpdater.GetLinearPointCollectionBySelection(alignment.BaseGeometry, PointSelectionOption.ComponentChange, 0.0, Helpers.DefaultCurveStroking);
             ProfileElement drapedCrossSection = GetProfileFromAllPoints(dtm, linePoints, DTMDrapeOption.Default);
-            // The draped profile is computed but the method returns null.
-            return null;
+            return drapedCrossSection;
         }
 
         //传入点集和dtm得到地面线

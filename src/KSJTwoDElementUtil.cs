@@ -44,10 +44,10 @@ namespace milavan.BIMDesign.Core
             }
             var arc = DEllipse3d.UnitCircle;
             arc.Center = Origin * UnitUtil.UORsPerMeter ;
-            // Both axis vectors use PrimaryRadius, so SecondaryRadius and Rotation have no effect
-            // and the result is always a circle in the XY plane.
-            arc.Vector0 = new DVector3d(PrimaryRadius * UnitUtil.UORsPerMeter, 0, 0);
-            arc.Vector90 = new DVector3d(0, PrimaryRadius * UnitUtil.UORsPerMeter, 0);
+            // The primary radius lies along the first axis and the secondary along the second, both
+            // turned by Rotation.
+            arc.Vector0 = Rotation * new DVector3d(PrimaryRadius * UnitUtil.UORsPerMeter, 0, 0);
+            arc.Vector90 = Rotation * new DVector3d(0, SecondaryRadius * UnitUtil.UORsPerMeter, 0);
             EllipseElement ec = new EllipseElement(model, null, arc);
             if (FillMode == MsdFillMode.Filled)
             {

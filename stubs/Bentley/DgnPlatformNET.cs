@@ -345,7 +345,7 @@ namespace Bentley.DgnPlatformNET.Elements
     /// <summary>An element: its curves, transform origin and symbology. Models keep copies, found by element id.</summary>
     public abstract class Element
     {
-        private static readonly Dictionary<long, Element> store = new Dictionary<long, Element>();
+        private static readonly SortedDictionary<long, Element> store = new SortedDictionary<long, Element>();
         private static long lastId;
         internal CurveVector Geometry;
         internal DPoint3d Origin;
