@@ -1,5 +1,6 @@
 using Bentley.CifNET.GeometryModel;
 using Bentley.CifNET.LinearGeometry;
+using Bentley.CifNET.TerrainModel;
 using Bentley.GeometryNET;
 using Bentley.TerrainModelNET;
 using milavan.BIMDesign.Core;
@@ -20,9 +21,31 @@ namespace Core.Tests
         }
 
         [Fact]
+        public void ActiveTerrainIsTheThreeDSpaceDefault()
+        {
+            ThreeDSpace space = new GeometricModel().ThreeDSpace;
+            Assert.Null(DTMHelper.GetActiveDTM(space));
+            space.DefaultDTMEntity = new DTMEntity();
+            Assert.Same(space.DefaultDTMEntity, DTMHelper.GetActiveDTM(space));
+            Assert.Null(DTMHelper.GetActiveDTM(null));
+        }
+
+        [Fact]
+        public void ElevationIsThePointHeightAboveTheTerrain()
+        {
+            double elevation;
+            DPoint3d point = new DPoint3d(500, 500, 150);
+            Assert.True(DTMHelper.ElevationByPoint(Ground(), ref point, out elevation));
+            Assert.Equal(35, elevation, 6);
+            DPoint3d outside = new DPoint3d(-1, 500, 150);
+            Assert.False(DTMHelper.ElevationByPoint(Ground(), ref outside, out elevation));
+            Assert.Equal(0, elevation);
+        }
+
+        [Fact]
         public void GroundProfileFollowsTheTerrainAlongTheAlignment()
         {
-            LinearEntity2dInPlan road = StationTests.Road(new GeometricModel(), "R", 0);
+            LinearEntity2dInPlan road = CivilTests.Road(new GeometricModel(), "R", 0);
             ProfileElement ground = DTMHelper.GetDTMProfielElement(Ground(), road);
             Assert.Equal(100, ground.GetYAtX(0), 6);
             Assert.Equal(111, ground.GetYAtX(500), 6);
@@ -33,7 +56,7 @@ namespace Core.Tests
         public void GroundProfileIsNullOffTheTerrainOrWithoutOne()
         {
             GeometricModel model = new GeometricModel();
-            LinearEntity2dInPlan road = StationTests.Road(model, "R", 0);
+            LinearEntity2dInPlan road = CivilTests.Road(model, "R", 0);
             DTM far = new DTM();
             far.AddTriangle(new DPoint3d(5000, 5000, 0), new DPoint3d(6000, 5000, 0), new DPoint3d(5000, 6000, 0));
             Assert.Null(DTMHelper.GetDTMProfielElement(far, road));
