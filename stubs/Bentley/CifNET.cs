@@ -141,26 +141,24 @@ namespace Bentley.CifNET.LinearGeometry
     public class LinearComplex : LinearElement
     {
         private readonly LinearElement[] parts;
+        private readonly List<DPoint3d> vertices = new List<DPoint3d>();
 
-        public LinearComplex(LinearElement[] parts) { this.parts = parts; }
+        /// <summary>The parts' points are joined once, each shared joint kept once.</summary>
+        public LinearComplex(LinearElement[] parts)
+        {
+            this.parts = parts;
+            foreach (DPoint3d p in parts.SelectMany(part => part.Vertices))
+            {
+                if (vertices.Count == 0 || !vertices[vertices.Count - 1].Equals(p))
+                {
+                    vertices.Add(p);
+                }
+            }
+        }
 
         public LinearElement[] GetSubLinearElements() { return parts; }
 
-        internal override List<DPoint3d> Vertices
-        {
-            get
-            {
-                List<DPoint3d> all = new List<DPoint3d>();
-                foreach (DPoint3d p in parts.SelectMany(part => part.Vertices))
-                {
-                    if (all.Count == 0 || !all[all.Count - 1].Equals(p))
-                    {
-                        all.Add(p);
-                    }
-                }
-                return all;
-            }
-        }
+        internal override List<DPoint3d> Vertices { get { return vertices; } }
     }
 
     /// <summary>A profile: points with X the distance along and Y the elevation.</summary>
