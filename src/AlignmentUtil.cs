@@ -87,16 +87,22 @@ namespace milavan.BIMDesign.Core
             return null;
         }
 
-        public static List<GeometricModel> GetallModel(GeometricModel geometricModel)
+        public static List<GeometricModel> GetallModel(GeometricModel geometricModel, List<GeometricModel> gmList = null)
         {
-            List<GeometricModel> gmList = new List<GeometricModel>();
+            if (gmList == null)
+            {
+                gmList = new List<GeometricModel>();
+            }
             gmList.Add(geometricModel);
-            // Recurses without tracking visited models, so a reference cycle would not terminate,
-            // and a model reached twice appears twice.
+            // Models already in the list are not entered again, so models that reference each
+            // other end the search and a model reached twice appears once.
             IEnumerable<GeometricModel> gmlit2 = geometricModel.GetReferenceModels();
             foreach (GeometricModel child in gmlit2)
             {
-                gmList.AddRange(GetallModel(child));
+                if (!gmList.Contains(child))
+                {
+                    GetallModel(child, gmList);
+                }
             }
             return gmList;
         }

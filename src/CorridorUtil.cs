@@ -73,7 +73,7 @@ namespace milavan.BIMDesign.Core
             IEnumerable<Corridor> corridors = geometricModel.CorridorSet.Corridors;
             if (corridors != null)
             {
-                // An exception on any corridor, such as one with no base horizontal, abandons the
+                // A corridor with no base horizontal is skipped; any other exception abandons the
                 // whole search and returns null.
                 try
                 {
@@ -81,7 +81,7 @@ namespace milavan.BIMDesign.Core
                     foreach (Corridor corr in corridors)
                     {
                         plan = corr.BaseRule.TrueBaseHorizontal;
-                        if (road.Name == plan.Name && corr.Name == corrN)
+                        if (plan != null && road.Name == plan.Name && corr.Name == corrN)
                         {
                             return corr;
                         }

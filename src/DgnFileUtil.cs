@@ -49,23 +49,29 @@ namespace milavan.BIMDesign.Core
         /// </summary>
         /// <param name="file"></param>
         /// <returns></returns>
-        public static List<DgnFile> GetAllRefDgnFile(DgnFile file)
+        public static List<DgnFile> GetAllRefDgnFile(DgnFile file, List<string> visited = null)
         {
             List<DgnFile> DgnFileList = new List<DgnFile>();
+            if (visited == null)
+            {
+                visited = new List<string> { file.GetFileName() };
+            }
             foreach (DgnModel model in GetFileAllModel(file))
             {
                 foreach (DgnAttachment att in model.GetDgnAttachments())
                 {
                     DgnFile atdfile = att.GetDgnFile();
-                    // Attachments that point back to the root file are skipped. Deeper cycles are
-                    // not guarded, and duplicates are removed by Contains.
-                    if (atdfile != null && atdfile.GetFileName() != file.GetFileName())
+                    // Attachments that point back to this file, or to any file already reached from
+                    // the root, are skipped, so files that reference each other end the search.
+                    // Duplicates are removed by Contains.
+                    if (atdfile != null && atdfile.GetFileName() != file.GetFileName() && !visited.Contains(atdfile.GetFileName()))
                     {
+                        visited.Add(atdfile.GetFileName());
                         if (!DgnFileList.Contains(atdfile))
                         {
                             DgnFileList.Add(atdfile);
                         }
-                        foreach (DgnFile refdf in GetAllRefDgnFile(atdfile))
+                        foreach (DgnFile refdf in GetAllRefDgnFile(atdfile, visited))
                         {
                             if (!DgnFileList.Contains(refdf))
                             {
@@ -131,10 +137,14 @@ namespace milavan.BIMDesign.Core
             /// </summary>
             public void Dispose()
             {
-                // Changes are processed and the file is released only when the load succeeded.
+                // Changes are processed only when the load succeeded; a created file is always released.
                 if (StatusInt.Success == mOpenForWriteStatus)
                 {
                     pDgn.ProcessChanges(DgnSaveReason.WorkingSetCommandComplete);
+                    pDgn.Release();
+                }
+                else if (pDgn != null)
+                {
                     pDgn.Release();
                 }
             }

@@ -50,8 +50,11 @@ namespace milavan.BIMDesign.Core
             }
             var ele = DraftingElementSchema.ToElement(model, cv1, null);
             // The scale is applied after the element is built, so the curve data is converted from
-            // meters only once.
-            ele.ApplyTransform(new TransformInfo(transform));
+            // meters only once. An empty curve vector gives no element, and null is returned.
+            if (ele != null)
+            {
+                ele.ApplyTransform(new TransformInfo(transform));
+            }
             return ele;
         }
 
@@ -175,12 +178,12 @@ namespace milavan.BIMDesign.Core
                     var distance = pts[i].Distance(pts[i + 1]);
                     // 将路线上的总距离都加上这个距离
                     sum = sum + distance;
-                    // When the running length reaches 500, the split index is set to i-1, one
-                    // point before the current segment, so consecutive pieces share their boundary
-                    // points.
-                    if (sum >= 500 - 0.001)
+                    // When the running length reaches 500, the split is set at the end of the
+                    // current segment, unless that is the last point, so consecutive pieces share
+                    // their boundary points.
+                    if (sum >= 500 - 0.001 && i + 1 < count - 1)
                     {
-                        indexs.Add(i - 1);
+                        indexs.Add(i + 1);
                         sum = 0;
                     }
 

@@ -99,6 +99,7 @@ namespace Core.Tests
             GeometricModel main = new GeometricModel(), reference = new GeometricModel(), deeper = new GeometricModel();
             main.AddReferenceModel(reference);
             reference.AddReferenceModel(deeper);
+            deeper.AddReferenceModel(main);
             LinearEntity2dInPlan inReference = PlanOnly(reference, "A");
             PlanOnly(deeper, "B");
             Assert.Equal(new[] { main, reference, deeper }, AlignmentUtil.GetallModel(main));
@@ -162,13 +163,13 @@ namespace Core.Tests
         }
 
         [Fact]
-        public void CorridorSearchStopsAtACorridorWithoutBaseHorizontal()
+        public void CorridorSearchSkipsACorridorWithoutBaseHorizontal()
         {
             GeometricModel model = new GeometricModel();
             LinearEntity2dInPlan road = PlanOnly(model, "R");
             model.AddCorridor("Broken", null, Corridor.CorridorType.RoadBase, Corridor.CorridorSubType.Default);
-            CorridorUtil.NewCorridor(road, "C", new ObjectSpace(), model);
-            Assert.Null(CorridorUtil.GetCorridorByName(road, "C", model));
+            Corridor corridor = CorridorUtil.NewCorridor(road, "C", new ObjectSpace(), model);
+            Assert.Same(corridor, CorridorUtil.GetCorridorByName(road, "C", model));
         }
 
         [Fact]

@@ -188,8 +188,11 @@ namespace Core.Tests
             List<DPoint3d> points = Enumerable.Range(0, 13).Select(i => new DPoint3d(i * 100, 0, 0)).ToList();
             List<Element> pipe = KSJElementUtil.CreatePipe(0.4, 0.5, points);
             Assert.Equal(3, pipe.Count);
-            AssertRange(pipe[0], 0, -5000, 3000000, 5000);
-            AssertRange(pipe[2], 8000000, -5000, 12000000, 5000);
+            AssertRange(pipe[0], 0, -5000, 5000000, 5000);
+            AssertRange(pipe[2], 10000000, -5000, 12000000, 5000);
+            List<Element> longFirst = KSJElementUtil.CreatePipe(0.4, 0.5, new List<DPoint3d> { DPoint3d.Zero, new DPoint3d(600, 0, 0), new DPoint3d(1100, 0, 0) });
+            Assert.Equal(2, longFirst.Count);
+            AssertRange(longFirst[1], 6000000, -5000, 11000000, 5000);
             Assert.Empty(KSJElementUtil.LoftSolidSetions(null, points));
             Assert.Empty(KSJElementUtil.LoftSolidSetions(Line(0, 0, 1, 0), points.Take(1).ToList()));
         }

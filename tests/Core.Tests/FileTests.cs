@@ -68,7 +68,7 @@ namespace Core.Tests
             string a = Write(folder, "a.dgn", "model A", "attach a.dgn", "attach b.dgn", "model A2", "attach sub/c.dgn", "attach missing.dgn");
             Write(folder, "b.dgn", "model B", "attach sub/c.dgn");
             string c = Write(folder, "sub/c.dgn", "model C", "attach d.dgn");
-            string d = Write(folder, "sub/d.dgn", "model D");
+            string d = Write(folder, "sub/d.dgn", "model D", "attach ../b.dgn", "attach ../a.dgn");
             using (DgnFileUtil.KSJUOpenDgnFile open = new DgnFileUtil.KSJUOpenDgnFile(a))
             {
                 Assert.Equal(new[] { Path.Combine(folder, "b.dgn"), c, d }, DgnFileUtil.GetAllRefDgnFile(open.DgnFile).Select(f => f.GetFileName()));
