@@ -141,9 +141,8 @@ namespace milavan.BIMDesign.Core
                 if (StatusInt.Success == mOpenForWriteStatus)
                 {
                     pDgn.ProcessChanges(DgnSaveReason.WorkingSetCommandComplete);
-                    pDgn.Release();
                 }
-                else if (pDgn != null)
+                if (pDgn != null)
                 {
                     pDgn.Release();
                 }
