@@ -41,8 +41,7 @@ namespace milavan.BIMDesign.Core
             {
                 return 0;
             }
-            double dis = GetDisFromStation(road, breakS);
-            return dis;
+            return GetDisFromStation(road, breakS);
         }
 
         /// <summary>
@@ -50,9 +49,7 @@ namespace milavan.BIMDesign.Core
         /// </summary>
         public static string GetBreakSFromDis(LinearEntity2dInPlan road, double dis)
         {
-            string bks = "";
-            bks = CivilFormatFactory.Instance.FormattedStationByDistance(dis, road);
-            return bks;
+            return CivilFormatFactory.Instance.FormattedStationByDistance(dis, road);
         }
     }
 }

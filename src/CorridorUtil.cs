@@ -52,9 +52,8 @@ namespace milavan.BIMDesign.Core
         {
             // Persists the corridor, then the corridor set, then the road, which carries the rule
             // for the existing parameters.
-            LinearEntity plan = road;
             //创建走廊
-            Corridor corridor = geometricModel.AddCorridor(corridorName, plan, CorridorType.RoadBase, CorridorSubType.Default);
+            Corridor corridor = geometricModel.AddCorridor(corridorName, road, CorridorType.RoadBase, CorridorSubType.Default);
             // Persist the data
             space.PersistChanges(corridor); // persists the corridor
             space.PersistChanges(geometricModel.CorridorSet); // persists the corridor set

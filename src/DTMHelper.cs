@@ -54,8 +54,7 @@ namespace milavan.BIMDesign.Core
             // Samples the plan geometry at each component change, with zero spacing and the
             // default curve stroking.
             LinearPointCollection linePoints = KSJCifUpdater.GetLinearPointCollectionBySelection(alignment.BaseGeometry, PointSelectionOption.ComponentChange, 0.0, Helpers.DefaultCurveStroking);
-            ProfileElement drapedCrossSection = GetProfileFromAllPoints(dtm, linePoints, DTMDrapeOption.Default);
-            return drapedCrossSection;
+            return GetProfileFromAllPoints(dtm, linePoints, DTMDrapeOption.Default);
         }
 
         //传入点集和dtm得到地面线
@@ -69,9 +68,8 @@ namespace milavan.BIMDesign.Core
                 // from an empty result.
                 draped_section = Helper.DTMDrapeLinearPoints(dtm, pts);
             }
-            catch (System.Exception e)
+            catch (System.Exception)
             {
-                string s = e.Message;
                 return null;
             }
 

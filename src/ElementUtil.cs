@@ -217,10 +217,6 @@ namespace milavan.BIMDesign.Core
         /// <returns></returns>
         public static bool InstrectElement(this Element src,Element tag)
         {
-            
-
-            double uor = Session.Instance.GetActiveDgnModel().GetModelInfo().UorPerMeter;
-            double tolerance = 1 / (1000 * uor);
             var cv = Bentley.DgnPlatformNET.Elements.CurvePathQuery.ElementToCurveVector(src);   //三维线段不能填充区域
             if (cv == null)
             {
@@ -248,8 +244,6 @@ namespace milavan.BIMDesign.Core
         public static List<DPoint3d> InstrectPlanElement(this Element src, Element tag)
         {
             List<DPoint3d> points = new List<DPoint3d>();
-            double uor = Session.Instance.GetActiveDgnModel().GetModelInfo().UorPerMeter;
-            double tolerance = 1 / (1000 * uor);
             var cv = Bentley.DgnPlatformNET.Elements.CurvePathQuery.ElementToCurveVector(src);   //三维线段不能填充区域
             if (cv == null)
             {
@@ -330,8 +324,6 @@ namespace milavan.BIMDesign.Core
             {
                 return;
             }
-            var idgnModel = Session.Instance.GetActiveDgnModel();
-            double uor = idgnModel.GetModelInfo().UorPerMeter;
             Angle a = Angle.FromRadians(angle);
             // The pivot is given in meters; Translation scales the transform's translation part
             // into UORs.
@@ -379,9 +371,9 @@ namespace milavan.BIMDesign.Core
                 {
                     try
                     {
-                        StatusInt statusInt = el.ReplaceInModel(oldEl);
+                        el.ReplaceInModel(oldEl);
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
 
                     }

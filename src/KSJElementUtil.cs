@@ -40,7 +40,6 @@ namespace milavan.BIMDesign.Core
             {
                 double l;
                 cp.Length(out l);
-                CurvePrimitive.CurvePrimitiveType cpt = cp.GetCurvePrimitiveType(); // line string
                 // Primitives of 0.001 or shorter are dropped, so a path made only of such pieces
                 // yields an empty curve vector.
                 if (l > 0.001)
@@ -145,7 +144,6 @@ namespace milavan.BIMDesign.Core
             // moves the profile to the start of each segment.
             var cir1 = KSJ.SDK.MstnNet.KSJApplication.CreateCircleElement1(DPoint3d.Zero, outR, DMatrix3d.Identity, 0);   //外轮廓
             var cir2 = KSJ.SDK.MstnNet.KSJApplication.CreateCircleElement1(DPoint3d.Zero, interR, DMatrix3d.Identity, 0);   //内轮廓
-            var preEle = new List<Element>() { cir2 };
             ElementAgenda agenda = new ElementAgenda();  //内轮廓 set_shape ,不考虑innerValue 参数,凸出来,但是结果缺少面
             agenda.Insert(cir2, false);//摄站端 内环忽略
             // The inner circle is added as a hole in the outer one, so the swept profile is a ring
@@ -166,7 +164,6 @@ namespace milavan.BIMDesign.Core
             if (pts.Count >= 2 && profile != null)
             {
                 // 超长需要截断传值  step 线长大于500时,区间必须是2个点,  从sta0 --end 剖面放样载剪掉一小截??????
-                Dictionary<int, List<DPoint3d>> disPts = new Dictionary<int, List<DPoint3d>>();
                 double sum = 0;
                 int count = pts.Count;
 

@@ -197,8 +197,6 @@ namespace Bentley.GeometryNET
 
         public static CurvePrimitive CreateArc(DEllipse3d arc) { return new CurvePrimitive(CurvePrimitiveType.Arc, arc.Stroke()); }
 
-        public CurvePrimitiveType GetCurvePrimitiveType() { return type; }
-
         public void Length(out double length)
         {
             length = 0;
