@@ -12,20 +12,20 @@ namespace milavan.BIMDesign.Core
         /// <returns></returns>
         private static double GetDisFromStation(LinearEntity2dInPlan road, string DLStr)
         {
-            double disCunt = 0;
+            double distance = 0;
             if (string.IsNullOrEmpty(DLStr))
             {
-                return disCunt;
+                return distance;
             }
             // The parsed station is absolute; subtracting the start station gives distance from
             // the start. For example, station 1200 on a road starting at 1000 gives 200. Without a
             // stationing entity the parsed value is returned unchanged.
-            disCunt = CivilFormatFactory.Instance.ParseStation(DLStr, road.StationingEntity);
+            distance = CivilFormatFactory.Instance.ParseStation(DLStr, road.StationingEntity);
             if (road.StationingEntity != null)
             {
-                disCunt = disCunt - road.StationingEntity.StartStation;
+                distance = distance - road.StationingEntity.StartStation;
             }
-            return disCunt;
+            return distance;
         }
 
         /// <summary>

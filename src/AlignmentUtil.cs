@@ -96,8 +96,8 @@ namespace milavan.BIMDesign.Core
             gmList.Add(geometricModel);
             // Models already in the list are not entered again, so models that reference each
             // other end the search and a model reached twice appears once.
-            IEnumerable<GeometricModel> gmlit2 = geometricModel.GetReferenceModels();
-            foreach (GeometricModel child in gmlit2)
+            IEnumerable<GeometricModel> referenceModels = geometricModel.GetReferenceModels();
+            foreach (GeometricModel child in referenceModels)
             {
                 if (!gmList.Contains(child))
                 {
@@ -169,7 +169,7 @@ namespace milavan.BIMDesign.Core
             }
             LineString line = new LineString(listPoints.ToArray());
             //由各个线段组成线路断面
-            List<DPoint3d> listPoints2 = new List<DPoint3d>();
+            List<DPoint3d> profilePoints = new List<DPoint3d>();
             //////开始里程
             double dDis = 0;
             double dAccumulate = 0;
@@ -177,19 +177,19 @@ namespace milavan.BIMDesign.Core
             // point Z. For example, (0,0,10),(3,4,12) becomes (0,10),(5,12).
             for (int i = 0; i < listPoints.Count; i++)
             {
-                DPoint3d startP = listPoints[i];
+                DPoint3d point = listPoints[i];
                 if (i != 0)
                 {
-                    DPoint3d endP = listPoints[i - 1];
-                    dDis = endP.DistanceXY(startP);
+                    DPoint3d previousPoint = listPoints[i - 1];
+                    dDis = previousPoint.DistanceXY(point);
                     dAccumulate = dAccumulate + dDis;
                 }
-                startP.X = dAccumulate;
-                startP.Y = listPoints[i].Z;
-                startP.Z = 0;
-                listPoints2.Add(startP);
+                point.X = dAccumulate;
+                point.Y = listPoints[i].Z;
+                point.Z = 0;
+                profilePoints.Add(point);
             }
-            ProfileLineString profileLineString = new ProfileLineString(listPoints2.ToArray());
+            ProfileLineString profileLineString = new ProfileLineString(profilePoints.ToArray());
             DefaultFeatureFactory factory = GetFeatureFactoryByNameAndDomainClass(objSpace, featureName);
             // Asks for the next available name, so an existing alignment with the same name is not
             // overwritten.

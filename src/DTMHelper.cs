@@ -33,13 +33,13 @@ namespace milavan.BIMDesign.Core
         public static bool ElevationByPoint(DTM dtm, ref DPoint3d point, out double elevation)
         {
             elevation = 0;
-            DTMDrapedPoint drapetem = dtm.DrapePoint(point);
-            if (drapetem.Code == DTMDrapedPointCode.None)
+            DTMDrapedPoint drapedPoint = dtm.DrapePoint(point);
+            if (drapedPoint.Code == DTMDrapedPointCode.None)
             {
                 return false;
             }
             //地面点高程
-            elevation = point.Z - drapetem.Coordinates.Z;
+            elevation = point.Z - drapedPoint.Coordinates.Z;
             return true;
         }
 

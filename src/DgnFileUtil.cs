@@ -17,10 +17,10 @@ namespace milavan.BIMDesign.Core
             foreach (ModelIndex index in file.GetModelIndexCollection())
             {
                 Bentley.DgnPlatformNET.StatusInt status;
-                DgnModel activemodal = file.LoadRootModelById(out status, (ModelId)index.Id);
-                if (activemodal != null)
+                DgnModel model = file.LoadRootModelById(out status, (ModelId)index.Id);
+                if (model != null)
                 {
-                    mlist.Add(activemodal);
+                    mlist.Add(model);
                 }
             }
             return mlist;
@@ -60,22 +60,22 @@ namespace milavan.BIMDesign.Core
             {
                 foreach (DgnAttachment att in model.GetDgnAttachments())
                 {
-                    DgnFile atdfile = att.GetDgnFile();
+                    DgnFile attachedFile = att.GetDgnFile();
                     // Attachments that point back to this file, or to any file already reached from
                     // the root, are skipped, so files that reference each other end the search.
                     // Duplicates are removed by Contains.
-                    if (atdfile != null && atdfile.GetFileName() != file.GetFileName() && !visited.Contains(atdfile.GetFileName()))
+                    if (attachedFile != null && attachedFile.GetFileName() != file.GetFileName() && !visited.Contains(attachedFile.GetFileName()))
                     {
-                        visited.Add(atdfile.GetFileName());
-                        if (!DgnFileList.Contains(atdfile))
+                        visited.Add(attachedFile.GetFileName());
+                        if (!DgnFileList.Contains(attachedFile))
                         {
-                            DgnFileList.Add(atdfile);
+                            DgnFileList.Add(attachedFile);
                         }
-                        foreach (DgnFile refdf in GetAllRefDgnFile(atdfile, visited))
+                        foreach (DgnFile referencedFile in GetAllRefDgnFile(attachedFile, visited))
                         {
-                            if (!DgnFileList.Contains(refdf))
+                            if (!DgnFileList.Contains(referencedFile))
                             {
-                                DgnFileList.Add(refdf);
+                                DgnFileList.Add(referencedFile);
                             }
                         }
                     }
@@ -92,7 +92,7 @@ namespace milavan.BIMDesign.Core
         public class KSJUOpenDgnFile : IDisposable
         {
             private DgnFile pDgn;
-            private Bentley.DgnPlatformNET.StatusInt mOpenForWriteStatus = Bentley.DgnPlatformNET.StatusInt.Error;
+            private Bentley.DgnPlatformNET.StatusInt mLoadStatus = Bentley.DgnPlatformNET.StatusInt.Error;
 
             /// <summary>
             /// 构造函数
@@ -115,8 +115,8 @@ namespace milavan.BIMDesign.Core
                 {
                     return;
                 }
-                pDgn.LoadDgnFile(out mOpenForWriteStatus);
-                if (StatusInt.Success == mOpenForWriteStatus)
+                pDgn.LoadDgnFile(out mLoadStatus);
+                if (StatusInt.Success == mLoadStatus)
                 {
                     pDgn.FillDictionaryModel();
                 }
@@ -130,7 +130,7 @@ namespace milavan.BIMDesign.Core
             /// <summary>
             /// 文件是否打开成功
             /// </summary>
-            public bool IsValid { get { return pDgn != null && StatusInt.Success == mOpenForWriteStatus; } }
+            public bool IsValid { get { return pDgn != null && StatusInt.Success == mLoadStatus; } }
 
             /// <summary>
             /// Dispose
@@ -138,7 +138,7 @@ namespace milavan.BIMDesign.Core
             public void Dispose()
             {
                 // Changes are processed only when the load succeeded; a created file is always released.
-                if (StatusInt.Success == mOpenForWriteStatus)
+                if (StatusInt.Success == mLoadStatus)
                 {
                     pDgn.ProcessChanges(DgnSaveReason.WorkingSetCommandComplete);
                 }
@@ -154,13 +154,13 @@ namespace milavan.BIMDesign.Core
             /// <returns></returns>
             public List<DgnModel> GetModels()
             {
-                List<DgnModel> model2Ds = new List<DgnModel>();
+                List<DgnModel> models = new List<DgnModel>();
                 if (!IsValid)
                 {
-                    return model2Ds;
+                    return models;
                 }
-                model2Ds = DgnFileUtil.GetFileAllModel(pDgn);
-                return model2Ds;
+                models = DgnFileUtil.GetFileAllModel(pDgn);
+                return models;
             }
 
             public DgnModel GetModelByName(string modelName)

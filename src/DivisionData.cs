@@ -72,7 +72,7 @@ namespace milavan.BIMDesign.Core
 		public static string Serializer<T>(Object obj)
 		{
             string result = "";
-            using (MemoryStream Stream = new MemoryStream())
+            using (MemoryStream stream = new MemoryStream())
             {
                 XmlSerializer xml = new XmlSerializer(typeof(T));
                 // XmlSerializer rejects a DataTable with no TableName, so an empty or null name is
@@ -84,11 +84,11 @@ namespace milavan.BIMDesign.Core
                         (obj as System.Data.DataTable).TableName = "table";
                     }
                 }
-                xml.Serialize(Stream, obj);
+                xml.Serialize(stream, obj);
                 // Rewind after writing, otherwise the reader starts at the end of the stream and
                 // returns an empty string.
-                Stream.Position = 0;
-                using (System.IO.StreamReader sr = new StreamReader(Stream))
+                stream.Position = 0;
+                using (System.IO.StreamReader sr = new StreamReader(stream))
                 {
                     result = sr.ReadToEnd();
                 }

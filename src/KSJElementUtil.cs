@@ -167,8 +167,8 @@ namespace milavan.BIMDesign.Core
                 double sum = 0;
                 int count = pts.Count;
 
-                List<int> indexs = new List<int>();
-                indexs.Add(0);
+                List<int> splitIndexes = new List<int>();
+                splitIndexes.Add(0);
                 for (int i = 0; i < count - 1; i++)
                 {
                     // 计算点与点之间的距离
@@ -180,40 +180,41 @@ namespace milavan.BIMDesign.Core
                     // their boundary points.
                     if (sum >= 500 - 0.001 && i + 1 < count - 1)
                     {
-                        indexs.Add(i + 1);
+                        splitIndexes.Add(i + 1);
                         sum = 0;
                     }
 
                 }
 
-                // The last point always closes the final segment. Each segment runs from indexs[i]
-                // to indexs[i+1] inclusive, so neighbouring segments share one point.
-                indexs.Add(count - 1);
-                for (int i = 0; i < indexs.Count - 1; i++)
+                // The last point always closes the final segment. Each segment runs from
+                // splitIndexes[i] to splitIndexes[i+1] inclusive, so neighbouring segments share
+                // one point.
+                splitIndexes.Add(count - 1);
+                for (int i = 0; i < splitIndexes.Count - 1; i++)
                 {
-                    var startIndex = indexs[i];
-                    var count1 = indexs[i + 1] - startIndex + 1;
-                    var points = pts.GetRange(indexs[i], count1);
+                    var startIndex = splitIndexes[i];
+                    var pointCount = splitIndexes[i + 1] - startIndex + 1;
+                    var points = pts.GetRange(splitIndexes[i], pointCount);
 
-                     var p1 = ElementUtil.Clone(profile, GeneralUtil.ActiveModel);
+                     var movedProfile = ElementUtil.Clone(profile, GeneralUtil.ActiveModel);
                     DMatrix3d matrix3D = new DMatrix3d();
                     // The profile is oriented with its normal along the first edge of the segment
                     // and centred on that segment's start point.
                     DMatrix3d.TryOneVector(new DVector3d(pts[startIndex], pts[startIndex + 1]), 2, true, ref matrix3D);
                     var tran = Bentley.GeometryNET.DTransform3d.FromMatrixAndFixedPoint(matrix3D, pts[startIndex]);
                     tran.Translation = pts[startIndex];
-                    ElementUtil.Translation(p1, tran);
+                    ElementUtil.Translation(movedProfile, tran);
 
                     var line = KSJ.SDK.MstnNet.KSJApplication.CreateLineElement1(points);
-                    var d =  KSJ.SDK.MstnNet.KSJApplication.SweepProfileAlongPath3(
-                                        p1,  //必须移到区间起点. 后期循环的时候做优化
+                    var solid =  KSJ.SDK.MstnNet.KSJApplication.SweepProfileAlongPath3(
+                                        movedProfile,  //必须移到区间起点. 后期循环的时候做优化
                                         line );
 
                     // Segments where the sweep fails are skipped, so the result can have fewer
                     // solids than there are segments.
-                    if (d != null)
+                    if (solid != null)
                     {
-                        objects.Add(d);
+                        objects.Add(solid);
                     }
                 }
 

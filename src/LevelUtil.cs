@@ -64,12 +64,12 @@ namespace milavan.BIMDesign.Core
                 FileLevelCache cache = dgnFile.GetLevelCache();
                 // A missing level is created in the active file's cache, not in the model that was
                 // passed in.
-                EditLevelHandle lh2 = cache.CreateLevel(levelname);
-                if (!lh2.IsValid)
+                EditLevelHandle newLevel = cache.CreateLevel(levelname);
+                if (!newLevel.IsValid)
                 {
                     return null;
                 }
-                lh2.Display = true;
+                newLevel.Display = true;
                 // The new level only lasts once the cache is written. If the write fails, null is
                 // returned even though the handle is valid.
                 Bentley.DgnPlatformNET.LevelCacheErrorCode ecode = cache.Write();
@@ -78,7 +78,7 @@ namespace milavan.BIMDesign.Core
                     return null;
                 }
 
-                return lh2;
+                return newLevel;
             }
             return lh;
         }
