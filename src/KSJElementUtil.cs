@@ -142,8 +142,8 @@ namespace milavan.BIMDesign.Core
         {
             // Both circles are centred at the origin with identity rotation; LoftSolidSetions
             // moves the profile to the start of each segment.
-            var cir1 = KSJ.SDK.MstnNet.KSJApplication.CreateCircleElement1(DPoint3d.Zero, outR, DMatrix3d.Identity, 0);   //外轮廓
-            var cir2 = KSJ.SDK.MstnNet.KSJApplication.CreateCircleElement1(DPoint3d.Zero, interR, DMatrix3d.Identity, 0);   //内轮廓
+            var cir1 = KSJ.SDK.MstnNet.KSJApplication.CreateCircleElement1(DPoint3d.Zero, outR, DMatrix3d.Identity, MsdFillMode.NotFilled);   //外轮廓
+            var cir2 = KSJ.SDK.MstnNet.KSJApplication.CreateCircleElement1(DPoint3d.Zero, interR, DMatrix3d.Identity, MsdFillMode.NotFilled);   //内轮廓
             ElementAgenda agenda = new ElementAgenda();  //内轮廓 set_shape ,不考虑innerValue 参数,凸出来,但是结果缺少面
             agenda.Insert(cir2, false);//摄站端 内环忽略
             // The inner circle is added as a hole in the outer one, so the swept profile is a ring
